@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using DataHandling;
@@ -20,6 +21,7 @@ namespace DataHandling.Tests
 			List<object> steps = (List<object>) data["steps"];
 			Assert.Equal (1L, steps[0]);
 			Assert.Equal ("x", ((Dictionary<string, object>) steps[1])["name"]);
+			Assert.Equal (new ArrayList { "1", null }, json.convertToStringList ((List<object>) json.ReadJsonData ("[1, null]")));
 		}
 
 		[Fact]

@@ -129,8 +129,8 @@ namespace DataHandling
 		{
 			ArrayList retVal = new ArrayList();
 			foreach (var inputValue in inputList) {
-				// A null element throws NullReferenceException.
-				retVal.Add(inputValue.ToString());
+				// JSON nulls stay null.
+				retVal.Add(inputValue?.ToString());
 			}
 			return retVal;
 		}
