@@ -1,10 +1,35 @@
 using System.Diagnostics;
 using System.Drawing;
+using System.Reflection;
+using System.Threading;
 using DataHandling;
 using Xunit;
 
 namespace DataHandling.Tests
 {
+	// Holds the mover thread just after it has taken a rectangle, until Close has run.
+	[DefaultMember ("Write")]
+	public class CloseWhenTaken
+	{
+		public ManualResetEvent taken = new ManualResetEvent (false);
+		public ManualResetEvent closed = new ManualResetEvent (false);
+		public ManualResetEvent ended = new ManualResetEvent (false);
+
+		public void Write (string line)
+		{
+			if (line == "Took the pending item...") {
+				taken.Set ();
+				closed.WaitOne (2000);
+			}
+			if (line == "Closing Highlighter utility.") {
+				closed.Set ();
+			}
+			if (line == "End of movement") {
+				ended.Set ();
+			}
+		}
+	}
+
 	public class HtmlUtilTests
 	{
 		static int Pixel (int x, int y)
@@ -36,6 +61,21 @@ namespace DataHandling.Tests
 			Assert.True (BlueWithin (97, 150, 1000));
 			HtmlUtil.Close ();
 			Assert.Equal (background, Pixel (97, 150));
+		}
+
+		[Fact]
+		public void CloseJustAfterTheMoverTookARectangleEndsTheMover ()
+		{
+			CloseWhenTaken log = new CloseWhenTaken ();
+			APIHandling.InitUFTCallBack (log);
+			try {
+				HtmlUtil.drawRectangle (100, 100, 200, 100);
+				Assert.True (log.taken.WaitOne (1000));
+				HtmlUtil.Close ();
+				Assert.True (log.ended.WaitOne (1000));
+			} finally {
+				APIHandling.InitUFTCallBack (null);
+			}
 		}
 
 		[Fact]

@@ -74,23 +74,26 @@ namespace DataHandling
 
 		private static void moveFromPendingToRunning(){
 			APIHandling.logMessage("Inside MoverThread...");
+			// Close nulls the static fields from another thread, so this thread keeps its own queue.
+			BlockingCollection<Rectangle> items = pendingItems;
 			// Loops until Close calls CompleteAdding; Take then throws InvalidOperationException,
 			// which ends the loop.
-			while (pendingItems != null && !pendingItems.IsAddingCompleted) {
+			while (items != null && !items.IsAddingCompleted) {
 				try {
-					Rectangle rect = pendingItems.Take ();
+					Rectangle rect = items.Take ();
 					APIHandling.logMessage("Took the pending item...");
 					// A rectangle taken just as Close ran is dropped instead of drawn.
-					if (pendingItems.IsAddingCompleted) {
+					if (items.IsAddingCompleted) {
 						continue;
 					}
 					APIHandling.logMessage("Starting new thread...");
 					Thread runningThread = new Thread (new ParameterizedThreadStart (drawRectangleInternal));
 					runningThread.Start (rect);
-					if (runningThreads != null)
+					ConcurrentDictionary<Thread, int> running = runningThreads;
+					if (running != null)
 					{
 						// Recorded so Close can abort drawings still running.
-						runningThreads [runningThread] = 1;
+						running [runningThread] = 1;
 					}
 					else
 					{
@@ -129,6 +132,10 @@ namespace DataHandling
 
 		private static void drawRectangleInternal(object rectObject)
 		{
+			IntPtr desktopPtr = IntPtr.Zero;
+			Graphics g = null;
+			SolidBrush b = null;
+			Pen p = null;
 			try
 			{
 				Rectangle rectTest = (Rectangle)rectObject;
@@ -136,11 +143,11 @@ namespace DataHandling
 				// 10,10,100x50 becomes 7,7,106x56.
 				Rectangle rect = new Rectangle(rectTest.X - 3, rectTest.Y - 3, rectTest.Width + 6, rectTest.Height + 6);
 
-				IntPtr desktopPtr = GetDC(IntPtr.Zero);
-				Graphics g = Graphics.FromHdc(desktopPtr);
+				desktopPtr = GetDC(IntPtr.Zero);
+				g = Graphics.FromHdc(desktopPtr);
 
-				SolidBrush b = new SolidBrush(Color.Blue);
-				Pen p = new Pen(b);
+				b = new SolidBrush(Color.Blue);
+				p = new Pen(b);
 				p.Width = 2;
 				// draw rectangle 5 times, 250 ms apart
 				for (int i = 0; i < 5; i++)
@@ -148,8 +155,6 @@ namespace DataHandling
 					g.DrawRectangle(p, rect);
 					Thread.Sleep(250);
 				}
-				g.Dispose();
-				ReleaseDC(IntPtr.Zero, desktopPtr);
 			}
 			catch (Exception e) {
 				APIHandling.logMessage("drawRectangleInternal #1 - EXCEPTION: " + e.Message);
@@ -160,11 +165,16 @@ namespace DataHandling
 				// refresh the screen so that highligted area should be cleared.
 				try
 				{
-					// Runs even after errors or an abort, so the screen is repainted and the
-					// thread leaves the map.
+					// Runs even after errors or an abort, so the drawing objects and the screen's
+					// device context are released, the screen is repainted and the thread leaves the map.
+					p?.Dispose();
+					b?.Dispose();
+					g?.Dispose();
+					if (desktopPtr != IntPtr.Zero) ReleaseDC(IntPtr.Zero, desktopPtr);
 					refreshDesktop();
 					int throwAway = 0;
-					var isRemovingSucceeded = runningThreads.TryRemove (Thread.CurrentThread, out throwAway);
+					ConcurrentDictionary<Thread, int> running = runningThreads;
+					var isRemovingSucceeded = running != null && running.TryRemove (Thread.CurrentThread, out throwAway);
 					APIHandling.logMessage("Thread removed? " + isRemovingSucceeded.ToString());
 				} catch (Exception e) {
 					APIHandling.logMessage("drawRectangleInternal #2 - EXCEPTION: " + e.Message);
