@@ -37,7 +37,8 @@ namespace DataHandling
 					return ;
 				}
 
-				JObject downloadObj = (JObject) jObj["download"];
+				// A fresh profile has no download section yet.
+				JObject downloadObj = (JObject) jObj["download"] ?? new JObject();
 				Console.WriteLine(downloadObj.ToString());
 
 				downloadObj["default_directory"] = "c:\\temp\\downloads";
