@@ -238,8 +238,7 @@ namespace DataHandling
 				} else {
 					// Example: addToWatch("NETWORK","120") plus a NETWORK stopwatch at 30 ms
 					// reports NETWORK = 150.
-					long newValue = watchMap[pair.Key] + pair.Value.ElapsedMilliseconds;
-					watchMap[pair.Key] = newValue;
+					watchMap[pair.Key] += pair.Value.ElapsedMilliseconds;
 				}
 			}
 
@@ -486,12 +485,9 @@ namespace DataHandling
 			if (!watchAdditionalTimes.ContainsKey (action)) {
 				watchAdditionalTimes.Add (action, l_timeInMillis);
 			} else {
-				long newValue = watchAdditionalTimes[action] + l_timeInMillis;
-				watchAdditionalTimes[action] = newValue;
+				watchAdditionalTimes[action] += l_timeInMillis;
 			}
-			// return result
-			string prevTime = "";
-			return prevTime;
+			return "";
 		}
 
 		public static Dictionary<string, Object> getAgentProperties(string frameworkName){

@@ -99,8 +99,7 @@ namespace DataHandling
 		}
 
 		private Object GetValue(JValue keyValue) {
-			Object value = keyValue.Value;
-			return value;
+			return keyValue.Value;
 		}
 
 		private List<object> GetList(JArray jsonArray) {
