@@ -138,10 +138,10 @@ namespace DataHandling
 			Pen p = null;
 			try
 			{
-				Rectangle rectTest = (Rectangle)rectObject;
+				Rectangle target = (Rectangle)rectObject;
 				// Grows the box by 3 pixels on each side so the border lies outside the target:
 				// 10,10,100x50 becomes 7,7,106x56.
-				Rectangle rect = new Rectangle(rectTest.X - 3, rectTest.Y - 3, rectTest.Width + 6, rectTest.Height + 6);
+				Rectangle rect = new Rectangle(target.X - 3, target.Y - 3, target.Width + 6, target.Height + 6);
 
 				desktopPtr = GetDC(IntPtr.Zero);
 				g = Graphics.FromHdc(desktopPtr);
