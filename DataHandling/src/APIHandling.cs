@@ -69,9 +69,9 @@ namespace DataHandling
 		}
 
 		/// <summary>
-		/// -1 is the initial value; how it is applied is left to the request code that reads it.
+		/// Milliseconds an agent request may take; initially no limit.
 		/// </summary>
-		private static int WebTimeoutInternal = -1;
+		private static int WebTimeoutInternal = System.Threading.Timeout.Infinite;
 
 		public static int WebTimeout 
 		{ 

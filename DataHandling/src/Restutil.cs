@@ -40,7 +40,6 @@ namespace DataHandling
 				APIHandling.logMessage (callerName + ": " + method + " " + url);
 				HttpWebRequest request = (HttpWebRequest) WebRequest.Create (url);
 				request.Method = method;
-				// -1, WebTimeout's default, is what HttpWebRequest takes for no timeout.
 				request.Timeout = APIHandling.WebTimeout;
 				if (body != null) {
 					byte[] bytes = Encoding.UTF8.GetBytes (body);
